@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace DocumentServicesExportAll.Services
+{
+    public class TaskRunner
+    {
+        /// <summary>
+        /// Adapts a result-returning callback by reading Result, which is safe because onComplete
+        /// only sees finished tasks.
+        /// </summary>
+        public static async Task Run<T, TResult>(IEnumerable<T> data, Func<T, Task<TResult>> onCreate, Action<T, TResult> onComplete = null, int maxAsyncOperations = 5)
+        {
+            await Run<T>(data, onCreate, (d, task) => { onComplete?.Invoke(d, ((Task<TResult>)task).Result); }, maxAsyncOperations);
+        }
+
+        public static async Task Run<T>(Task<IEnumerable<T>> data, Func<T, Task> onCreate, Action<T, Task> onComplete = null, int maxAsyncOperations = 5)
+        {
+            await Run(await data, onCreate, onComplete, maxAsyncOperations);
+        }
+
+        /// <summary>
+        /// Starts tasks in input order, keeping at most maxAsyncOperations in flight; a value of 1
+        /// or less waits on each task right after creating it.
+        /// </summary>
+        public static async Task Run<T>(IEnumerable<T> data, Func<T, Task> onCreate, Action<T, Task> onComplete = null, int maxAsyncOperations = 5)
+        {
+            var taskList = new List<Task>();
+            var taskToData = new Dictionary<Task, T>();
+
+            foreach (var d in data)
+            {
+                taskList.Add(onCreate.Invoke(d));
+                taskToData[taskList.Last()] = d;
+
+                if (taskList.Count >= maxAsyncOperations)
+                {
+                    Task completedTask = await Task.WhenAny(taskList);
+                    // A faulted or cancelled task makes WhenAll throw, so the first failure ends
+                    // the whole run with the others awaited first.
+                    if (completedTask.IsFaulted || completedTask.IsCanceled)
+                    {
+                        await Task.WhenAll(taskList);
+                    }
+
+                    taskList.Remove(completedTask);
+                    onComplete?.Invoke(taskToData[completedTask], completedTask);
+                }
+            }
+
+            // The remaining tasks complete together, and onComplete runs for them in start order
+            // rather than finish order.
+            if (taskList.Any())
+            {
+                await Task.WhenAll(taskList);
+                if (onComplete != null)
+                    foreach (Task task in taskList)
+                        onComplete(taskToData[task], task);
+            }
+        }
+    }
+}
