@@ -113,9 +113,9 @@ namespace DocumentServicesExportAll.Services
             _documentsExported = null;
         }
         /// <summary>
-        /// Rebuilds the document bags from the reloaded tree, because the counts used after export
-        /// compare these bags. A container with DocumentCount 0 keeps whatever bags were there
-        /// before.
+        /// Refills the document bags from the reloaded tree, because the counts used after export
+        /// compare these bags. The caller gives each entry new, empty bags first, so a container
+        /// with DocumentCount 0 is checked against no documents.
         /// </summary>
         private async Task LoadPersistedDataObject(PersistedDataObject persistedDataObject)
         {
@@ -123,8 +123,6 @@ namespace DocumentServicesExportAll.Services
             container.Children = await _persistedDataFile.Read<List<Item>>(persistedDataObject.Offset);
             if (persistedDataObject.DocumentCount > 0)
             {
-                _documentsToExport = new ConcurrentBag<Document>();
-                _documentsExported = new ConcurrentBag<string>();
                 await CalculateDocumentsToExport(persistedDataObject.Container);
             }
         }
@@ -303,6 +301,8 @@ namespace DocumentServicesExportAll.Services
                             : _mapper.Map<Folder>(persistedDataObject);
                     }
 
+                    _documentsToExport = new ConcurrentBag<Document>();
+                    _documentsExported = new ConcurrentBag<string>();
                     if (persistedDataObject.Container.HasChildren &&  persistedDataObject.Container.Children == null)
                     {
                         await LoadPersistedDataObject(persistedDataObject);

@@ -5,18 +5,18 @@ using System.Threading.Tasks;
 
 namespace DocumentServicesExportAll.Services
 {
-    public class TaskRunner
+    public static class TaskRunner
     {
         /// <summary>
         /// Adapts a result-returning callback by reading Result, which is safe because onComplete
         /// only sees finished tasks.
         /// </summary>
-        public static async Task Run<T, TResult>(IEnumerable<T> data, Func<T, Task<TResult>> onCreate, Action<T, TResult> onComplete = null, int maxAsyncOperations = 5)
+        public static async Task Run<T, TResult>(this IEnumerable<T> data, Func<T, Task<TResult>> onCreate, Action<T, TResult> onComplete = null, int maxAsyncOperations = 5)
         {
             await Run<T>(data, onCreate, (d, task) => { onComplete?.Invoke(d, ((Task<TResult>)task).Result); }, maxAsyncOperations);
         }
 
-        public static async Task Run<T>(Task<IEnumerable<T>> data, Func<T, Task> onCreate, Action<T, Task> onComplete = null, int maxAsyncOperations = 5)
+        public static async Task Run<T>(this Task<IEnumerable<T>> data, Func<T, Task> onCreate, Action<T, Task> onComplete = null, int maxAsyncOperations = 5)
         {
             await Run(await data, onCreate, onComplete, maxAsyncOperations);
         }
@@ -25,7 +25,7 @@ namespace DocumentServicesExportAll.Services
         /// Starts tasks in input order, keeping at most maxAsyncOperations in flight; a value of 1
         /// or less waits on each task right after creating it.
         /// </summary>
-        public static async Task Run<T>(IEnumerable<T> data, Func<T, Task> onCreate, Action<T, Task> onComplete = null, int maxAsyncOperations = 5)
+        public static async Task Run<T>(this IEnumerable<T> data, Func<T, Task> onCreate, Action<T, Task> onComplete = null, int maxAsyncOperations = 5)
         {
             var taskList = new List<Task>();
             var taskToData = new Dictionary<Task, T>();

@@ -293,4 +293,96 @@ namespace DocumentServicesClient.Models
         public string LastName { get; set; }
         public string FirstName { get; set; }
     }
+    public interface IDto
+    {
+    }
+    public class Container : Item
+    {
+        public ContainerTypes ContainerType { get; set; }
+        public bool HasChildren { get; set; }
+        public List<Item> Children { get; set; }
+    }
+    public class Folder : Container
+    {
+        public Folder()
+        {
+            ContainerType = ContainerTypes.Folders;
+        }
+    }
+    public class Client : Container
+    {
+        public string Code { get; set; }
+    }
+    public class Document : Item
+    {
+        /// <summary>
+        /// The comma-separated ids of the document's ancestors, set while gathering.
+        /// </summary>
+        public string ParentPath { get; set; }
+        public long OriginalItemSize { get; set; }
+    }
+    /// <summary>
+    /// Data is null when the call was refused or failed.
+    /// </summary>
+    public class DmsResponse<T>
+    {
+        public T Data { get; set; }
+    }
+    public class ContainerPermissionsResponse
+    {
+        public List<ContainerMember> Members { get; set; }
+    }
+    public class ContainerMember
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public MemberTypes MemberType { get; set; }
+        public RoleTypes RoleType { get; set; }
+    }
+    public class SessionBindings
+    {
+        public Dictionary<string, string> ApplicationConfiguration { get; set; } = new Dictionary<string, string>();
+    }
+    public class BlueMoonSessionModel
+    {
+        public string ExpiresReason { get; set; }
+        public string LongToken { get; set; }
+        public DateTime? OrphanExpiresDateTime { get; set; }
+        public string PrismGuid { get; set; }
+        public string ProductName { get; set; }
+        public string SeamlessAuthenticationToken { get; set; }
+        public SessionBindings SessionBindings { get; set; }
+        public DateTime? SessionExpiresDateTime { get; set; }
+        public string SessionId { get; set; }
+        public string Site { get; set; }
+        public string Status { get; set; }
+    }
+    /// <summary>
+    /// A root folder or client as stored in the gather file. The container itself is not stored:
+    /// its tree is written apart at Offset, and a resume rebuilds the container from these fields.
+    /// </summary>
+    public class PersistedDataObject
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public string ItemType => GetType().Name;
+        [JsonIgnore]
+        public Container Container { get; set; }
+        public int DocumentCount { get; set; }
+        public long DocumentSize { get; set; }
+        public long Offset { get; set; }
+    }
+    public class PersistedRoot : PersistedDataObject
+    {
+        public ContainerTypes ContainerType { get; set; }
+    }
+    public class PersistedClient : PersistedDataObject
+    {
+        public string Code { get; set; }
+    }
+    public class PersistedData
+    {
+        public List<PersistedClient> Clients { get; set; }
+        public List<PersistedRoot> RootFolders { get; set; }
+    }
 }

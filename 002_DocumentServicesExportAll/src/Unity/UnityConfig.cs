@@ -3,7 +3,7 @@ using AutoMapper;
 using DocumentServicesClient;
 using DocumentServicesClient.Interfaces;
 using DocumentServicesExportAll.Services;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace DocumentServicesExportAll.Unity
 {
