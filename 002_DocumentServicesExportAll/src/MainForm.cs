@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -52,6 +53,8 @@ namespace DocumentServicesExportAll
                 return;
             }
 
+            // The gather is saved into the export folder, so it must be there before the run.
+            Directory.CreateDirectory(_exportFolderText.Text);
             // Every client resolved from here on reads this instance, which TimerEvent refreshes.
             container.RegisterInstance(session);
             var service = container.Resolve<IExportAllService>();
