@@ -26,7 +26,8 @@ namespace DocumentServiceStandIn
         private readonly StandInData _data;
         private readonly HttpListener _listener = new HttpListener();
         private readonly Dictionary<string, StandInFolder> _containers = new Dictionary<string, StandInFolder>();
-        private readonly ConcurrentDictionary<string, StandInUser> _sessions = new ConcurrentDictionary<string, StandInUser>();
+        // Each session id names the long token it was issued with, and each long token its user.
+        private readonly ConcurrentDictionary<string, string> _sessions = new ConcurrentDictionary<string, string>();
         private readonly ConcurrentDictionary<string, StandInUser> _longTokens = new ConcurrentDictionary<string, StandInUser>();
 
         public StandInService(StandInData data, int port)
@@ -213,9 +214,9 @@ namespace DocumentServiceStandIn
                     break;
                 case "refresh":
                     var sessionId = request.Headers[DmsServiceClient.SessionHeader] ?? "";
-                    if (_sessions.TryRemove(sessionId, out user))
+                    if (_sessions.TryRemove(sessionId, out longToken))
                     {
-                        longToken = _longTokens.First(t => t.Value == user).Key;
+                        user = _longTokens[longToken];
                     }
                     break;
             }
@@ -240,7 +241,7 @@ namespace DocumentServiceStandIn
                     }
                 }
             };
-            _sessions[session.SessionId] = user;
+            _sessions[session.SessionId] = session.LongToken;
             _longTokens[session.LongToken] = user;
             return session;
         }
@@ -284,13 +285,8 @@ namespace DocumentServiceStandIn
             };
         }
 
-        private class Credentials
+        private class Credentials : StandInUser
         {
-            public string UserName { get; set; }
-            public string Password { get; set; }
-            public string CompanyId { get; set; }
-            public string UserId { get; set; }
-            public string ContactId { get; set; }
             public string UdsLongToken { get; set; }
         }
 
