@@ -346,22 +346,29 @@ namespace DocumentServicesExportAll.Services
 
         /// <summary>
         /// The refreshed values are copied onto the existing session object, so code holding the
-        /// same instance sees the new token.
+        /// same instance sees the new token. A failed refresh is logged and keeps the old values.
         /// </summary>
         public async void TimerEvent(Object source, ElapsedEventArgs e)
         {
-            var extendedSession = await _sessionClient.RefreshSession();
-            _sessionModel.ExpiresReason = extendedSession.ExpiresReason;
-            _sessionModel.LongToken = extendedSession.LongToken;
-            _sessionModel.OrphanExpiresDateTime = extendedSession.OrphanExpiresDateTime;
-            _sessionModel.PrismGuid = extendedSession.PrismGuid;
-            _sessionModel.ProductName = extendedSession.ProductName;
-            _sessionModel.SeamlessAuthenticationToken = extendedSession.SeamlessAuthenticationToken;
-            _sessionModel.SessionBindings = extendedSession.SessionBindings;
-            _sessionModel.SessionExpiresDateTime = extendedSession.SessionExpiresDateTime;
-            _sessionModel.SessionId = extendedSession.SessionId;
-            _sessionModel.Site = extendedSession.Site;
-            _sessionModel.Status = extendedSession.Status;
+            try
+            {
+                var extendedSession = await _sessionClient.RefreshSession();
+                _sessionModel.ExpiresReason = extendedSession.ExpiresReason;
+                _sessionModel.LongToken = extendedSession.LongToken;
+                _sessionModel.OrphanExpiresDateTime = extendedSession.OrphanExpiresDateTime;
+                _sessionModel.PrismGuid = extendedSession.PrismGuid;
+                _sessionModel.ProductName = extendedSession.ProductName;
+                _sessionModel.SeamlessAuthenticationToken = extendedSession.SeamlessAuthenticationToken;
+                _sessionModel.SessionBindings = extendedSession.SessionBindings;
+                _sessionModel.SessionExpiresDateTime = extendedSession.SessionExpiresDateTime;
+                _sessionModel.SessionId = extendedSession.SessionId;
+                _sessionModel.Site = extendedSession.Site;
+                _sessionModel.Status = extendedSession.Status;
+            }
+            catch (Exception ex)
+            {
+                _logger.Error($"error in session refresh", ex);
+            }
         }
         private async Task ExportFolderContents(string path, Container container, Action<int> updateProgressBar, CancellationToken cancellationToken)
         {

@@ -28,12 +28,14 @@ namespace DocumentServicesExportAll.Services
         public static async Task Run<T>(this IEnumerable<T> data, Func<T, Task> onCreate, Action<T, Task> onComplete = null, int maxAsyncOperations = 5)
         {
             var taskList = new List<Task>();
-            var taskToData = new Dictionary<Task, T>();
+            // Kept in step with taskList by index, because one task instance (such as a cached
+            // completed task) can stand for several items.
+            var taskData = new List<T>();
 
             foreach (var d in data)
             {
                 taskList.Add(onCreate.Invoke(d));
-                taskToData[taskList.Last()] = d;
+                taskData.Add(d);
 
                 if (taskList.Count >= maxAsyncOperations)
                 {
@@ -45,8 +47,10 @@ namespace DocumentServicesExportAll.Services
                         await Task.WhenAll(taskList);
                     }
 
-                    taskList.Remove(completedTask);
-                    onComplete?.Invoke(taskToData[completedTask], completedTask);
+                    var index = taskList.IndexOf(completedTask);
+                    taskList.RemoveAt(index);
+                    onComplete?.Invoke(taskData[index], completedTask);
+                    taskData.RemoveAt(index);
                 }
             }
 
@@ -56,8 +60,8 @@ namespace DocumentServicesExportAll.Services
             {
                 await Task.WhenAll(taskList);
                 if (onComplete != null)
-                    foreach (Task task in taskList)
-                        onComplete(taskToData[task], task);
+                    for (var i = 0; i < taskList.Count; i++)
+                        onComplete(taskData[i], taskList[i]);
             }
         }
     }

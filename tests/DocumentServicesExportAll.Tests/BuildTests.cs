@@ -47,5 +47,15 @@ namespace DocumentServicesExportAll.Tests
             Assert.Equal("f2", document.ParentItem.Id);
             File.Delete(path);
         }
+
+        [Fact]
+        public async Task TaskRunnerCompletesEachItemOnceWhenTasksAreShared()
+        {
+            var completed = new List<int>();
+
+            await new[] { 1, 2, 3, 4 }.Run(i => Task.CompletedTask, (i, task) => completed.Add(i), 3);
+
+            Assert.Equal(new[] { 1, 2, 3, 4 }, completed);
+        }
     }
 }

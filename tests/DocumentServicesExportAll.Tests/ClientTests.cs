@@ -48,6 +48,32 @@ namespace DocumentServicesExportAll.Tests
             _standIn.Dispose();
         }
 
+        /// <summary>
+        /// Runs what is posted to it at once, and records what an async void method throws.
+        /// </summary>
+        private class RecordingContext : SynchronizationContext
+        {
+            public readonly List<Exception> Thrown = new List<Exception>();
+            public readonly TaskCompletionSource<bool> Completed = new TaskCompletionSource<bool>();
+
+            public override void Post(SendOrPostCallback callback, object state)
+            {
+                try
+                {
+                    callback(state);
+                }
+                catch (Exception ex)
+                {
+                    Thrown.Add(ex);
+                }
+            }
+
+            public override void OperationCompleted()
+            {
+                Completed.TrySetResult(true);
+            }
+        }
+
         [Fact]
         public async Task SignsInEachWayAndRefusesAWrongPassword()
         {
@@ -82,6 +108,17 @@ namespace DocumentServicesExportAll.Tests
             Assert.NotEqual(oldSession.SessionId, session.SessionId);
             Assert.NotNull((await container.Resolve<IContainersClient>().GetClients()).Data);
             Assert.Null((await new DocumentServicesClient.ContainersClient(oldSession).GetClients()).Data);
+
+            // A refresh that cannot reach the service keeps the session and throws nothing.
+            var refreshed = session.SessionId;
+            var context = new RecordingContext();
+            _standIn.Dispose();
+            SynchronizationContext.SetSynchronizationContext(context);
+            container.Resolve<IExportAllService>().TimerEvent(null, null);
+            SynchronizationContext.SetSynchronizationContext(null);
+            await context.Completed.Task;
+            Assert.Empty(context.Thrown);
+            Assert.Equal(refreshed, session.SessionId);
         }
 
         [Fact]

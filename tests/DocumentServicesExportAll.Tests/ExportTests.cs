@@ -40,7 +40,8 @@ namespace DocumentServicesExportAll.Tests
                 Folder("firm", "|firmdocuments|",
                     Folder("letters", "A/B", Document("d1", "memo.txt", "one"), Document("d2", "memo.txt", "two")),
                     Folder("none", "Nothing")),
-                Folder("deep", "Deep", Folder("long", LongName, Document("d3", "deep.txt", "deep")))
+                Folder("deep", "Deep", Folder("long", LongName, Document("d3", "deep.txt", "deep"))),
+                Folder("tree", "Tree", Folder("empty", "Empty"))
             }
         });
         private readonly List<KeyValuePair<PersistedDataObject, int>> _notExported = new List<KeyValuePair<PersistedDataObject, int>>();
@@ -129,7 +130,7 @@ namespace DocumentServicesExportAll.Tests
             var folder = container.Resolve<IMapper>().Map<Folder>(firm);
             var tree = await file.Read<List<Item>>(firm.Offset);
 
-            Assert.Equal(new[] { "Bare", "Firm Documents", "Deep" }, data.RootFolders.Select(r => r.Name));
+            Assert.Equal(new[] { "Bare", "Firm Documents", "Deep", "Tree" }, data.RootFolders.Select(r => r.Name));
             Assert.Equal(new[] { "AC", null }, data.Clients.Select(c => c.Code));
             Assert.Equal(2, firm.DocumentCount);
             Assert.True(folder.HasChildren);
