@@ -102,7 +102,7 @@ namespace DocumentServicesExportAll
             this._exportBtn.TabIndex = 6;
             this._exportBtn.Text = "Export";
             this._exportBtn.UseVisualStyleBackColor = true;
-            this._exportBtn.Click += new System.EventHandler(this.button1_Click);
+            this._exportBtn.Click += new System.EventHandler(this._exportBtn_Click);
             // 
             // _clientsLabel
             // 

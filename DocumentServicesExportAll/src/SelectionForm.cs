@@ -31,7 +31,7 @@ namespace DocumentServicesExportAll
         /// Keeps the list in display order. The dialog result of OK comes from the button itself,
         /// so this only has to fill the property before the form closes.
         /// </summary>
-        private void button1_Click(object sender, EventArgs e)
+        private void _exportBtn_Click(object sender, EventArgs e)
         {
             var selected = _list.CheckedItems;
             SelectedPersistedDataObjects = new List<PersistedDataObject>(selected.Count);
