@@ -19,14 +19,14 @@ namespace DocumentServicesExportAll.Services
     public interface IExportAllService
     {
         Task StartProcess(
-            Action<int> progressBar,
-            Action<int, long> updateProgressBar,
+            Action<int> updateProgressBar,
+            Action<int, long> updateProgressBarMaximumValue,
             Func<PersistedData, List<PersistedDataObject>> calculatingDone,
             Action<List<KeyValuePair<PersistedDataObject, int>>, string> processingDone,
             string basePath,
             System.Threading.CancellationToken cancellationToken,
             bool exportFoldersWithDocumentsOnly,
-            Action<int> calculationProgressBarMax);
+            Action<int> calculationProgressMaxValue);
 
         /// <summary>
         /// Handler for a System.Timers timer, so it runs on a thread-pool thread.
