@@ -102,10 +102,10 @@ namespace DocumentServicesExportAll.Services
                 {
                     fs.Seek(offset, SeekOrigin.Begin);
 
-                    var sizeBuffer = new byte[8];
-                    await fs.ReadAsync(sizeBuffer, 0, sizeBuffer.Length);
+                    var valueBuffer = new byte[8];
+                    await fs.ReadAsync(valueBuffer, 0, valueBuffer.Length);
 
-                    return BitConverter.ToInt64(sizeBuffer, 0);
+                    return BitConverter.ToInt64(valueBuffer, 0);
                 }
 
             }
