@@ -277,10 +277,10 @@ namespace DocumentServicesExportAll.Services
 
                 foreach (var persistedDataObject in persistedDataObjects)
                 {
-                    var persistedClientType = "PersistedClient" == persistedDataObject.ItemType;
+                    var isPersistedClient = "PersistedClient" == persistedDataObject.ItemType;
                     // The "Client Documents" folder is created once, before the first client, and
                     // every client is exported beneath it.
-                    if (!createdClientDocumentsContainer & persistedClientType)
+                    if (!createdClientDocumentsContainer & isPersistedClient)
                     {
                         //Create a folder of the same name as the company with a folder beneath it named "Client Documents"
                         //Move client metadata folders inside this folder as well as their parent folders
@@ -296,7 +296,7 @@ namespace DocumentServicesExportAll.Services
                     // a Client or as a Folder depending on ItemType.
                     if (persistedDataObject.Container == null)
                     {
-                        persistedDataObject.Container = persistedClientType
+                        persistedDataObject.Container = isPersistedClient
                             ? (Container)_mapper.Map<Client>(persistedDataObject)
                             : _mapper.Map<Folder>(persistedDataObject);
                     }
@@ -308,7 +308,7 @@ namespace DocumentServicesExportAll.Services
                         await LoadPersistedDataObject(persistedDataObject);
                     }
 
-                    await ExportFolderContents(persistedClientType ? clientDocumentsFolderPath : runPath, persistedDataObject.Container, updateProgressBar, cancellationToken);
+                    await ExportFolderContents(isPersistedClient ? clientDocumentsFolderPath : runPath, persistedDataObject.Container, updateProgressBar, cancellationToken);
 
                     // The bags hold only the current object's documents, so this count is per
                     // client or root. Documents are matched by Id.
@@ -507,14 +507,13 @@ namespace DocumentServicesExportAll.Services
                     _logger.Info($"Exporting Document: Id:{containerDocument.Id} Name:{containerDocument.Name} as {validFileName}");
                 }
 
-                // gotDocument here means "retry". It is set only after a name clash, so the loop
-                // repeats with a new name and ends after one successful download or one rethrown
-                // error.
-                var gotDocument = false;
+                // retry is set only after a name clash, so the loop repeats with a new name and
+                // ends after one successful download or one rethrown error.
+                var retry = false;
                 var startFileName = fileName;
                 do
                 {
-                    gotDocument = false;
+                    retry = false;
                     try
                     {
                         //not entirely atomic because this code is not thread safe
@@ -556,12 +555,12 @@ namespace DocumentServicesExportAll.Services
                                 $"{originalFileName} ({i++}){fileExtension}");
                         } while (File.Exists(fileName));
 
-                        gotDocument = true;
+                        retry = true;
                     }
 
 
 
-                } while (gotDocument);
+                } while (retry);
 
             }
 
@@ -662,8 +661,7 @@ namespace DocumentServicesExportAll.Services
                     {
                         if (c.ItemType == "Folder")
                         {
-                            var folder = (Container)c;
-                            return SetContainerTree(folder, parentPath, calculationProgress, 0);
+                            return SetContainerTree((Container)c, parentPath, calculationProgress, 0);
                         }
                         return AddDocumentAsync((Document)c, parentPath);
                     }, null, 5);
