@@ -532,7 +532,7 @@ namespace DocumentServicesExportAll.Services
                             _documentsExported.Add(containerDocument.Id);
                         }
                     }
-                    catch(IOException ex)
+                    catch(IOException)
                     {
                         // An IOException with no file at the target path is not a name clash. It
                         // is rethrown to the outer catch, which logs it, and the document stays
